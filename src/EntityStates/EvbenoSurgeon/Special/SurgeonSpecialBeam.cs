@@ -1,5 +1,4 @@
 using RoR2;
-using RoR2.Orbs;
 using UnityEngine;
 
 namespace EntityStates.EvbenoSurgeon
