@@ -201,7 +201,7 @@ namespace RoR2
 
     public class GenericSkill : MonoBehaviour
     {
-        private SkillFamily _skillFamily;
+        private SkillFamily _skillFamily = null;//Set through reflection, by the game's assets and by the mod
         private float rechargeStopwatch;
 
         public SkillFamily skillFamily => _skillFamily;
