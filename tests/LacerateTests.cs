@@ -23,15 +23,16 @@ public class LacerateTests
     }
 
     [Fact]
-    public void StocksAndAttackSpeedMakeMoreCutsAndTheLastStockFiresOneAndIsGivenBack()
+    public void StocksAndAttackSpeedMakeMoreCutsAndTheLastStockIsCountedButNotGivenBack()
     {
         GameObject surgeon = Host.StartRun("Lacerate");
         GameObject monster = Host.SpawnMonster(0f, 5f);
         GenericSkill primary = Host.Skills(surgeon)[0];
         primary.stock = 1;
         Host.Press(surgeon, primary);
-        Assert.Equal(197.5f, Health(monster), 3);
-        Assert.Equal(1, primary.stock);
+        Assert.Equal(192.5f, Health(monster), 3);
+        Assert.Equal(0, primary.stock);
+        Assert.False(primary.ExecuteIfReady());
 
         surgeon = Host.StartRun("Lacerate");
         monster = Host.SpawnMonster(0f, 5f);

@@ -36,9 +36,10 @@ namespace EntityStates.EvbenoSurgeon
             GenericSkill primary = characterBody.skillLocator.primary;
             int stocks = primary.stock;
             if (stocks == 0) primary.AddOneStock();//Temporarily add a stock for calc purposes
-            float timescale = Mathf.Max(1f, (1 + SHOTS_PER_CHARGE * stocks) * attackSpeedStat);
+            float timescale = Mathf.Max(1f, (1 + SHOTS_PER_CHARGE * primary.stock) * attackSpeedStat);
             uint wingShots = (uint)Mathf.Floor(Mathf.Clamp((timescale - 1) / SHOTS_PER_CHARGE, 0, MAX_SPREAD_SHOTS));//Floor gives the right integer result on the clamp test (37 charges = 10 shots)
             float damageScale = timescale / (wingShots + 1f);//Add 1 for the center shot
+            if (stocks == 0) primary.DeductStock(1);//Take the temporary stock back
             if (isAuthority)
             {
                 bankCharge *= damageScale;
