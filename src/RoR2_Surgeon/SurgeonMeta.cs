@@ -25,7 +25,7 @@ namespace RoR2_Surgeon
                                                  + " - {2} increases both the damage output and recharge rate of Special, making it critical to maintaining momentum in a fight." + "\n\n"
                                                  + " - {3}'s healing will leave you with more HP after taking damage than it would if you weren't hit at all. Try to use it just before a big attack - but be mindful of its cooldown." + "\n\n"
                                                  + " - Both specials become more powerful if many charges are consumed at once - {4}'s damage increases, whereas {5}'s range increases.",
-                                                 "Lacerate", "Incision", "Laughing Gas", "Transfusion", "The Sanguinator", "Blood Bath");
+                                                 SurgeonPrimaryShotgun.NAME, SurgeonPrimaryBurst.NAME, SurgeonSecondaryGas.NAME, SurgeonUtility.NAME, SurgeonSpecialBeam.NAME, SurgeonSpecialBlast.NAME);
         private static readonly Color CHAR_COLOR = Color.red;
         public const float HEALTH_BASE = 120f, HEALTH_LEVEL = 36f;
         public const float REGEN_BASE = 0.5f, REGEN_LEVEL = 0.1f;
@@ -103,18 +103,18 @@ namespace RoR2_Surgeon
             skillLocator.passiveSkill.skillDescriptionToken = PASSIVE_DESCRIPTION;
 
             RegisterSkillFamily("surgonPrimaries", skillLocator.primary,
-                RegisterSkill("Lacerate", SurgeonPrimaryShotgun.DESCRIPTION, skillLocator.primary.skillFamily.variants[0].skillDef, typeof(SurgeonPrimaryShotgun), InterruptPriority.Any, false, true, false, true, 0.75f, 5),
-                RegisterSkill("Incision", SurgeonPrimaryBurst.DESCRIPTION, skillLocator.primary.skillFamily.variants[1].skillDef, typeof(SurgeonPrimaryBurst), InterruptPriority.Any, false, true, false, true));
+                RegisterSkill(SurgeonPrimaryShotgun.NAME, SurgeonPrimaryShotgun.DESCRIPTION, skillLocator.primary.skillFamily.variants[0].skillDef, typeof(SurgeonPrimaryShotgun), InterruptPriority.Any, false, true, false, true, SurgeonPrimaryShotgun.COOLDOWN, SurgeonPrimaryShotgun.MAX_STOCKS),
+                RegisterSkill(SurgeonPrimaryBurst.NAME, SurgeonPrimaryBurst.DESCRIPTION, skillLocator.primary.skillFamily.variants[1].skillDef, typeof(SurgeonPrimaryBurst), InterruptPriority.Any, false, true, false, true));
 
             RegisterSkillFamily("surgeonSecondaries", skillLocator.secondary,
-                RegisterSkill("Laughing Gas", SurgeonSecondaryGas.DESCRIPTION, skillLocator.secondary.skillFamily.variants[0].skillDef, typeof(SurgeonSecondaryGas), InterruptPriority.Skill, false, true, true, false, 18f, 1));
+                RegisterSkill(SurgeonSecondaryGas.NAME, SurgeonSecondaryGas.DESCRIPTION, skillLocator.secondary.skillFamily.variants[0].skillDef, typeof(SurgeonSecondaryGas), InterruptPriority.Skill, false, true, true, false, SurgeonSecondaryGas.COOLDOWN, 1));
 
             RegisterSkillFamily("surgeonUtilities", skillLocator.utility,
-                RegisterSkill("Transfusion", SurgeonUtility.DESCRIPTION, skillLocator.utility.skillFamily.variants[0].skillDef, typeof(SurgeonUtility), InterruptPriority.Skill, false, false, false, false, DAMAGE_BASE));
+                RegisterSkill(SurgeonUtility.NAME, SurgeonUtility.DESCRIPTION, skillLocator.utility.skillFamily.variants[0].skillDef, typeof(SurgeonUtility), InterruptPriority.Skill, false, false, false, false, SurgeonUtility.COOLDOWN));
 
             RegisterSkillFamily("surgeonSpecials", skillLocator.special,
-                RegisterSkill("The Sanguinator", SurgeonSpecialBeam.DESCRIPTION, skillLocator.special.skillFamily.variants[0].skillDef, typeof(SurgeonSpecialBeam), InterruptPriority.Pain, false, true, false, true, 25f, 10000),
-                RegisterSkill("Blood Bath", SurgeonSpecialBlast.DESCRIPTION, skillLocator.special.skillFamily.variants[1].skillDef, typeof(SurgeonSpecialBlast), InterruptPriority.Pain, false, true, false, true, 25f, 10000));
+                RegisterSkill(SurgeonSpecialBeam.NAME, SurgeonSpecialBeam.DESCRIPTION, skillLocator.special.skillFamily.variants[0].skillDef, typeof(SurgeonSpecialBeam), InterruptPriority.Pain, false, true, false, true, SurgeonSkill.SPECIAL_COOLDOWN, SurgeonSkill.SPECIAL_MAX_STOCKS),
+                RegisterSkill(SurgeonSpecialBlast.NAME, SurgeonSpecialBlast.DESCRIPTION, skillLocator.special.skillFamily.variants[1].skillDef, typeof(SurgeonSpecialBlast), InterruptPriority.Pain, false, true, false, true, SurgeonSkill.SPECIAL_COOLDOWN, SurgeonSkill.SPECIAL_MAX_STOCKS));
         }
 
         private SkillDef RegisterSkill(string skillName, string skillDescription, SkillDef template, Type skillType, InterruptPriority interruptPrio,
