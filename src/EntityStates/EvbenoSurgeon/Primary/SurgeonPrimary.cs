@@ -54,7 +54,7 @@ namespace EntityStates.EvbenoSurgeon
                 weapon = gameObject
             };
             if (piercesEnemies) ba.stopperMask = LayerIndex.world.mask;//Allows a gun to fire through every part of an enemy and pierce indefinitely.
-            hitCallback = new BulletAttack.HitCallback(ba.DefaultHitCallback);//Keep the default callback so On_Hit can pass each hit on to it.
+            hitCallback = ba.DefaultHitCallback;//Keep the default callback so On_Hit can pass each hit on to it.
             ba.Fire();
             hitCallback = null;
         }

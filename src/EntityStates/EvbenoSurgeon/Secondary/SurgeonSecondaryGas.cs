@@ -61,8 +61,8 @@ namespace EntityStates.EvbenoSurgeon
             EffectManager.SimpleEffect(explosionEffect, gasPoint, Quaternion.identity, true);
             DamageType dmg = DamageType.NonLethal | DamageType.BypassArmor | DamageType.CrippleOnHit | DamageType.BleedOnHit;
             if (gasTimer<=LGAS_DURATION_STUN)dmg|= DamageType.Stun1s;
-            Collider[] array = Physics.OverlapSphere(gasPoint, LGAS_RADIUS, (int)LayerIndex.entityPrecise.mask);
-            foreach (Collider cldr in array)
+            Collider[] colliders = Physics.OverlapSphere(gasPoint, LGAS_RADIUS, LayerIndex.entityPrecise.mask);
+            foreach (Collider cldr in colliders)
             {
                 HurtBox hurtBox = cldr.GetComponent<HurtBox>();
                 if (hurtBox == null || hurtBox.healthComponent == healthComponent || hurtBox.teamIndex == teamComponent.teamIndex || alreadyDamaged.Contains(hurtBox.hurtBoxGroup)) continue;
