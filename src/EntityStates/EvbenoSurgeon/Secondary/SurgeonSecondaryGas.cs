@@ -16,7 +16,7 @@ namespace EntityStates.EvbenoSurgeon
             LGAS_DAMAGE = 7.5f, LGAS_DURATION = 7, LGAS_DURATION_STUN = 3, LGAS_PROCRATE = .1f, LGAS_RADIUS = 25, LGAS_TICKRATE = .5f;
         private const float LGAS_DAMAGE_PERTICK = LGAS_DAMAGE / 14;
         readonly GameObject explosionEffect = Resources.Load<GameObject>("prefabs/effects/omnieffect/omniexplosionvfxgreaterwisp");
-        readonly GameObject explosionEffect2 = Resources.Load<GameObject>("prefabs/effects/impacteffects/beetlespitexplosion");
+        readonly GameObject castEffect = Resources.Load<GameObject>("prefabs/effects/impacteffects/beetlespitexplosion");
         readonly HashSet<HurtBoxGroup> alreadyDamaged = new HashSet<HurtBoxGroup>();
         readonly HashSet<CharacterBody> debuffed = new HashSet<CharacterBody>();
         private Vector3 gasPoint;
@@ -31,7 +31,7 @@ namespace EntityStates.EvbenoSurgeon
             gasPoint = transform.position;
             gasDamage = damageStat * LGAS_DAMAGE_PERTICK * attackSpeedStat;
             PlayAnimation("Gesture, Additive", "FireNovaBomb");
-            EffectManager.SimpleEffect(explosionEffect2, gasPoint, Quaternion.identity, true);
+            EffectManager.SimpleEffect(castEffect, gasPoint, Quaternion.identity, true);
             characterBody.StartCoroutine(LGas_Coroutine());
         }
         public override void FixedUpdate()
